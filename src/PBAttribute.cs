@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PBAttribute : MonoBehaviour 
+{
+	public string 	label;
+	public int 		index;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+public class ScaleOnSurface : MonoBehaviour 
+{
+	void Start()
+	{
+	}
+}
