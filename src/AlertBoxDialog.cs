@@ -16,7 +16,7 @@ public class AlertBoxDialog : MonoBehaviour
 
 	event System.Action<int> alertBoxComplete;
 	
-	public static AlertBoxDialog ShowAlertBox( Transform parent, string alertTitle, string alertText, string leftButtonText, string rightButtonText, bool showModalBackground, System.Action<int> alertBoxHandler, float enabledDelay = 0 )
+	public static AlertBoxDialog ShowAlertBox( Transform parent, string alertTitle, string alertText, string leftButtonText, string rightButtonText, bool showModalBackground = true, System.Action<int> alertBoxHandler = null, float enabledDelay = 0 )
 	{
 		if( alertBoxGameObject == null )
 		{

@@ -30,6 +30,9 @@ public class DebugStreamer : MonoBehaviour {
 	static System.Collections.Generic.List<string> messages = new System.Collections.Generic.List<string>();
 
 	void Awake() {
+		guiObj = new GameObject("DebugStreamerText");
+		guiObj.transform.parent = transform;
+		guiTxt = guiObj.AddComponent<GUIText>();
 	}
 
 	public static void Clear() {
@@ -37,6 +40,7 @@ public class DebugStreamer : MonoBehaviour {
 	}
 
 	public static void Log(string s) {
+		messages.Add(s);
 	}
 
 	void Start () {

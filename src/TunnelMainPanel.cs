@@ -126,7 +126,7 @@ public class TunnelMainPanel : MonoBehaviour
 		float timeVal;
 		
 		// get updated data from game center
-		if( GameCenterManager.LeaderboardRanks.TryGetValue(GameGlobal.LeaderboardIDs[0]+".Score",out val) )
+		if( GameCenterManager.LeaderboardRanks.TryGetValue(GameGlobal.PBLeaderboardIDs[0]+GameCenterManager.ScoreKey,out val) )
 		{
 			timeVal = val/1000f;
 			if( bestTime == -1 || bestTime > timeVal )
@@ -134,14 +134,14 @@ public class TunnelMainPanel : MonoBehaviour
 				bestTime = timeVal;
 			} 
 		}
-		if( GameCenterManager.LeaderboardRanks.TryGetValue(GameGlobal.LeaderboardIDs[1]+".Score",out val) )
+		if( GameCenterManager.LeaderboardRanks.TryGetValue(GameGlobal.PBLeaderboardIDs[1]+GameCenterManager.ScoreKey,out val) )
 		{
 			if( val > bestSteps )
 			{
 				bestSteps = (int)val;
 			}
 		}
-		if( GameCenterManager.LeaderboardRanks.TryGetValue(GameGlobal.LeaderboardIDs[2]+".Score",out val) )
+		if( GameCenterManager.LeaderboardRanks.TryGetValue(GameGlobal.PBLeaderboardIDs[2]+GameCenterManager.ScoreKey,out val) )
 		{
 			timeVal = val/100f;
 			if( timeVal > bestQuickTaps )
@@ -379,6 +379,7 @@ public class TunnelMainPanel : MonoBehaviour
 		{
 			setHintText(longestRunHints);
 		}
+		gameStarts[1]++;
 	}
 	
 	public void fastestRunTapped()
@@ -393,6 +394,7 @@ public class TunnelMainPanel : MonoBehaviour
 		{
 			setHintText(fastestRunHints);
 		}
+		gameStarts[0]++;
 	}
 	
 	public void quickTapTapped()
@@ -409,6 +411,7 @@ public class TunnelMainPanel : MonoBehaviour
 		{
 			setHintText(quickTapHints);
 		}
+		gameStarts[2]++;
 		
 	}
 	

@@ -1,0 +1,7 @@
+public enum GameTileType
+{
+	WhiteTile,
+	BlackTile,
+	TappedTile,
+	TrapTile
+}
