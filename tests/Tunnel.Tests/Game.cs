@@ -1,19 +1,30 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>The host's main scene started fresh, with its own data folder, as a test's player.</summary>
+/// <summary>
+/// The host's scene started fresh, as a player's phone would run it: its own data folder, and its own rank
+/// service on a free local port.
+/// </summary>
 public class Game
 {
 	public readonly Host host = new Host();
+	public readonly RankServer ranks;
 
-	public Game(string scene = "main", string dataPath = null)
+	public Game(string scene = "main")
 	{
-		Application.persistentDataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "tunnel-tests", Guid.NewGuid().ToString("N"));
+		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "tunnel-tests", Guid.NewGuid().ToString("N"));
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		ranks = new RankServer(((IPEndPoint)probe.LocalEndpoint).Port);
+		probe.Stop();
+		ranks.Start();
 		Restart(scene);
 	}
 
@@ -21,6 +32,7 @@ public class Game
 	public void Restart(string scene = "main")
 	{
 		host.Start(scene);
+		PBProjectProperties.LeaderboardServerURL = ranks.Url;
 		host.Run(1f);
 	}
 
