@@ -159,7 +159,7 @@ public class Host
 
 	static T[] Active<T>() where T : Component { return (T[])UnityEngine.Object.FindObjectsOfType(typeof(T)); }
 
-	/// <summary>Everything on screen: labels of the visible panels, what can be clicked, the nearest rows, any dialog.</summary>
+	/// <summary>Everything on screen: labels of the visible panels, what can be clicked, the nearest rows, the tunnel view, any dialog.</summary>
 	public string Show()
 	{
 		StringBuilder text = new StringBuilder();
@@ -175,6 +175,10 @@ public class Host
 		{
 			IEnumerable<string> types = tiles.Skip(tiles.Count - 8 * (row + 1)).Take(8).Select(t => "WBGX".Substring((int)TileType(t), 1));
 			text.AppendLine("row " + row + ": " + string.Join(" ", types));
+		}
+		foreach (GameTunnel tunnel in Active<GameTunnel>())
+		{
+			text.AppendLine("tunnel view: " + tunnel.tunnelCamera.rect);
 		}
 		text.Append(Dialog());
 		return text.ToString();
