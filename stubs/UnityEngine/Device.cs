@@ -51,6 +51,9 @@ namespace UnityEngine
 		public static ScreenOrientation orientation = ScreenOrientation.Portrait;
 		public static bool autorotateToLandscapeLeft;
 		public static bool autorotateToLandscapeRight;
+
+		/// <summary>The autorotation switches start from the build's settings at each start.</summary>
+		internal static void Reset() { autorotateToLandscapeLeft = autorotateToLandscapeRight = false; }
 	}
 
 	/// <summary>The device's touch, as a mouse: the host sets it.</summary>

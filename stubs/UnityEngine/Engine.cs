@@ -62,6 +62,7 @@ namespace UnityEngine
 			frameCount = 0;
 			Time.Reset();
 			Input.Reset();
+			Screen.Reset();
 			GUI.Reset();
 			PlayerPrefs.Reload();
 			Resources.assets.Clear();
