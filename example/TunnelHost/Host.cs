@@ -14,6 +14,7 @@ public class Host
 
 	readonly Dictionary<UILabel, string> shownLabels = new Dictionary<UILabel, string>();
 	string shownDialog = string.Empty;
+	string shownRows = string.Empty;
 	GameObject pointed;
 
 	/// <summary>A fresh start of the app with the named scene ("main" or "bendy").</summary>
@@ -21,7 +22,7 @@ public class Host
 	{
 		Engine.Restart();
 		shownLabels.Clear();
-		shownDialog = string.Empty;
+		shownDialog = shownRows = string.Empty;
 		pointed = null;
 		TunnelScene.Build(scene);
 	}
@@ -163,19 +164,14 @@ public class Host
 	public string Show()
 	{
 		StringBuilder text = new StringBuilder();
-		foreach (UILabel label in Active<UILabel>())
+		foreach (UILabel label in VisibleLabels())
 		{
 			text.AppendLine(label.name + ": " + Flat(label.text));
 		}
 		IEnumerable<string> buttons = Active<UIButton>().Select(b => b.name)
 			.Concat(Active<UIToggle>().Select(t => t.name + (t.value ? " [on]" : " [off]")));
 		text.AppendLine("click: " + string.Join(", ", buttons));
-		List<MonoBehaviour> tiles = Tiles();
-		for (int row = 0; row < 3 && tiles.Count >= 8 * (row + 1); row++)
-		{
-			IEnumerable<string> types = tiles.Skip(tiles.Count - 8 * (row + 1)).Take(8).Select(t => "WBGX".Substring((int)TileType(t), 1));
-			text.AppendLine("row " + row + ": " + string.Join(" ", types));
-		}
+		text.Append(Rows());
 		foreach (GameTunnel tunnel in Active<GameTunnel>())
 		{
 			text.AppendLine("tunnel view: " + tunnel.tunnelCamera.rect);
@@ -185,6 +181,22 @@ public class Host
 	}
 
 	static string Flat(string text) { return text.Replace("\n", " | "); }
+
+	/// <summary>Labels of active objects that have not faded out.</summary>
+	static IEnumerable<UILabel> VisibleLabels() { return Active<UILabel>().Where(l => l.alpha > 0); }
+
+	/// <summary>The three nearest rows of the tunnel: W white, B black, G tapped, X trap.</summary>
+	static string Rows()
+	{
+		StringBuilder text = new StringBuilder();
+		List<MonoBehaviour> tiles = Tiles();
+		for (int row = 0; row < 3 && tiles.Count >= 8 * (row + 1); row++)
+		{
+			IEnumerable<string> types = tiles.Skip(tiles.Count - 8 * (row + 1)).Take(8).Select(t => "WBGX".Substring((int)TileType(t), 1));
+			text.AppendLine("row " + row + ": " + string.Join(" ", types));
+		}
+		return text.ToString();
+	}
 
 	static string Dialog()
 	{
@@ -196,11 +208,11 @@ public class Host
 		return "dialog: " + string.Join(" ", parts) + "\n";
 	}
 
-	/// <summary>The visible labels and the dialog that changed since the last look.</summary>
+	/// <summary>The visible labels, the nearest rows and the dialog that changed since the last look.</summary>
 	public string Changes()
 	{
 		StringBuilder text = new StringBuilder();
-		HashSet<UILabel> visible = new HashSet<UILabel>(Active<UILabel>());
+		HashSet<UILabel> visible = new HashSet<UILabel>(VisibleLabels());
 		foreach (UILabel label in visible)
 		{
 			string last;
@@ -213,6 +225,12 @@ public class Host
 		foreach (UILabel label in visible)
 		{
 			shownLabels[label] = label.text;
+		}
+		string rows = Rows();
+		if (rows != shownRows)
+		{
+			shownRows = rows;
+			text.Append(rows);
 		}
 		string dialog = Dialog();
 		if (dialog != shownDialog)
