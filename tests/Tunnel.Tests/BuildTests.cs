@@ -7,11 +7,7 @@ public class BuildTests
 	public void FastestRunPlayedToTheEndShowsTheResultAndSavesTheBestTime()
 	{
 		Game game = new Game();
-		game.Click("FastestRunButton");
-		for (int step = 0; step < GameTunnel.TunnelLength; step++)
-		{
-			game.TapBlack();
-		}
+		game.PlayFastestRun();
 
 		Assert.Equal("Run Completed", game.Label("GameOverLabel"));
 		Assert.StartsWith("Time Completed:\n", game.Label("FinalScoreLabel"));

@@ -135,10 +135,7 @@ public class ComponentTests
 		Assert.Equal(GameGlobal.gameCircleIconName, sprite.spriteName);
 		sprite.spriteName = "leaderboard";
 		game.Click("FastestRunButton");
-		game.TapBlack();
-		game.host.Tap(0, (Host.BlackTile() + 1) % 8);
-		game.host.Run(1f);
-		game.Click("BackToTitleButton");
+		game.FailAndGoBack();
 		Assert.Equal(GameGlobal.gameCircleIconName, sprite.spriteName);
 	}
 

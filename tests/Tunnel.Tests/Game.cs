@@ -56,5 +56,27 @@ public class Game
 		host.Run(Host.CommandTime);
 	}
 
+	/// <summary>Taps a white tile of the nearest row.</summary>
+	public void TapWhite() { host.Tap(0, (Host.BlackTile() + 1) % 8); }
+
+	/// <summary>Plays a whole Fastest Run from the title page.</summary>
+	public void PlayFastestRun()
+	{
+		Click("FastestRunButton");
+		for (int step = 0; step < GameTunnel.TunnelLength; step++)
+		{
+			TapBlack();
+		}
+	}
+
+	/// <summary>Ends the game with a white tile after a black one, and goes back to the title once allowed.</summary>
+	public void FailAndGoBack()
+	{
+		TapBlack();
+		TapWhite();
+		host.Run(1f);
+		Click("BackToTitleButton");
+	}
+
 	public bool Printed(string text) { return Engine.Lines.Any(line => line.Contains(text)); }
 }

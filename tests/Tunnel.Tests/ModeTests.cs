@@ -10,16 +10,6 @@ public class ModeTests
 
 	static string Get(string url) { return new HttpClient().GetStringAsync(url).Result; }
 
-	/// <summary>Ends the game with a white tile after a black one, and goes back to the title once allowed.</summary>
-	static void FailAndGoBack(Game game)
-	{
-		game.TapBlack();
-		game.host.Tap(0, (Host.BlackTile() + 1) % 8);
-		game.host.Run(1f);
-		game.Click("BackToTitleButton");
-		game.host.Run(2f);
-	}
-
 	/// <summary>Taps each black tile of the nearest row as it comes; returns how long the last whole step took.</summary>
 	static float KeepTapping(Game game, float seconds)
 	{
@@ -86,7 +76,7 @@ public class ModeTests
 		Game game = new Game();
 		game.Click("FastestRunButton");
 		game.TapBlack();
-		game.host.Tap(0, (Host.BlackTile() + 1) % 8);
+		game.TapWhite();
 		Assert.Equal("Tapped White Tile!\nIncomplete Run", game.Label("GameOverLabel"));
 		Assert.Equal("Failed to Finish", game.Label("FinalScoreLabel"));
 		Assert.Equal("No Best Time", game.Label("BestScoreLabel"));
@@ -144,7 +134,7 @@ public class ModeTests
 		game.Click("LongestRunButton");
 		game.host.Run(4f);
 		game.TapBlack();
-		game.host.Tap(0, (Host.BlackTile() + 1) % 8);
+		game.TapWhite();
 		game.Click("BackToTitleButton");
 		Assert.Equal("Tapped White Tile!", game.Label("GameOverLabel"));
 		game.host.Run(1f);
@@ -161,7 +151,8 @@ public class ModeTests
 		{
 			game.Click("LongestRunButton");
 			Assert.Equal("How far can you run before the timer expires?", game.Label("TopHint"));
-			FailAndGoBack(game);
+			game.FailAndGoBack();
+			game.host.Run(2f);
 			if (start == 2)
 			{
 				game.Restart();
@@ -171,7 +162,8 @@ public class ModeTests
 		Assert.StartsWith("Longest Run: 1", game.Label("Score2"));
 		game.Click("LongestRunButton");
 		Assert.DoesNotContain("TopHint:", game.host.Show());
-		FailAndGoBack(game);
+		game.FailAndGoBack();
+		game.host.Run(2f);
 		game.Click("QuickTapsButton");
 		Assert.Contains("TopHint:", game.host.Show());
 	}
@@ -259,7 +251,7 @@ public class ModeTests
 		// A white tile as the very first tap starts the clock but does not end the run.
 		Game game = new Game();
 		game.Click("FastestRunButton");
-		game.host.Tap(0, (Host.BlackTile() + 1) % 8);
+		game.TapWhite();
 		game.host.Run(0.5f);
 		Assert.NotEqual("Time:   0.00", game.Label("TimeLabel"));
 		game.TapBlack();

@@ -22,23 +22,11 @@ public class ServiceTests
 		}
 	}
 
-	static void PlayFastestRun(Game game)
-	{
-		game.Click("FastestRunButton");
-		for (int step = 0; step < GameTunnel.TunnelLength; step++)
-		{
-			game.TapBlack();
-		}
-	}
-
 	/// <summary>A run ended at once by a white tile, then back to the title.</summary>
 	static void BackToTitleAfterAGame(Game game)
 	{
 		game.Click("FastestRunButton");
-		game.TapBlack();
-		game.host.Tap(0, (Host.BlackTile() + 1) % 8);
-		game.host.Run(1.1f);
-		game.Click("BackToTitleButton");
+		game.FailAndGoBack();
 	}
 
 	[Fact]
@@ -173,7 +161,7 @@ public class ServiceTests
 	{
 		Game game = new Game();
 		Assert.True(GameCenterManager.isSignedIn);
-		PlayFastestRun(game);
+		game.PlayFastestRun();
 		Assert.True(game.Printed("gamecircle: achievement com.example.tunnel.fastest_run_novice 100%"));
 		Assert.True(game.Printed("gamecircle: score "));
 		game.host.Run(1.1f);
@@ -218,7 +206,7 @@ public class ServiceTests
 	public void TheRunIsRankedOnTheTitleAndTheRankFetchedAgainAtTheNextStart()
 	{
 		Game game = new Game();
-		PlayFastestRun(game);
+		game.PlayFastestRun();
 		game.host.Run(1.1f);
 		game.Click("BackToTitleButton");
 		Assert.EndsWith("\nGlobal Rank #1", game.Label("Score1"));
