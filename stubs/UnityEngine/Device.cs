@@ -206,8 +206,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isDone { get { return task.IsCompleted; } }
-
 		public string text { get; private set; }
 
 		public string error { get; private set; }
