@@ -16,7 +16,7 @@ namespace UnityEngine
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<Object> destroyQueue = new List<Object>();
 		static List<Action> posted = new List<Action>();
-		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 		static Dictionary<FieldInfo, object> pristineStatics;
 		static int frameCount;
 
@@ -146,7 +146,7 @@ namespace UnityEngine
 
 		static MethodInfo FindMethod(Type type, string name)
 		{
-			string key = type.FullName + ":" + name;
+			(Type, string) key = (type, name);
 			MethodInfo found;
 			if (!methods.TryGetValue(key, out found))
 			{
