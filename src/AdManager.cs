@@ -422,12 +422,15 @@ public class AdManager : MonoBehaviour
 			this.enabled = false;
 			adsEnabled = false;
 			
-			foreach( PBAdPlugin plugin in pbAdPlugins )
+			if( pbAdPlugins != null )
 			{
-				plugin.disable();
+				foreach( PBAdPlugin plugin in pbAdPlugins )
+				{
+					plugin.disable();
+				}
+				pbAdPlugins.Clear();
+				pbAdPlugins = null;
 			}
-			pbAdPlugins.Clear();
-			pbAdPlugins = null;
 			
 			Destroy(camera);
 			

@@ -101,16 +101,17 @@ public class GUIAlertDialog : MonoBehaviour {
 	
 	IEnumerator delayedResult (int r) {
 		yield return new WaitForSeconds(.2f);
-		if (onSelected != null) {
-			onSelected(r);
-		}
-		
+		Action<int> handler = onSelected;
 		onSelected = null;
 		
 		if (lastUICamera != null) {
 			lastUICamera.enabled = true;
 		}
 		lastUICamera = null;
+		
+		if (handler != null) {
+			handler(r);
+		}
 	}
 	
 	void OnGUI () {

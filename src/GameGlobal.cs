@@ -254,7 +254,10 @@ public class GameGlobal : MonoBehaviour
 	
 	void OnDestroy()
 	{
-		PBInfo.onOrientationChanged -= onOrientationChanged;
+		if (instance == this)
+		{
+			PBInfo.onOrientationChanged -= onOrientationChanged;
+		}
 	}
 	
 	public void OnAudioChange()

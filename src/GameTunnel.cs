@@ -148,6 +148,11 @@ public class GameTunnel : MonoBehaviour
 		resetTunnel();
 	}
 	
+	private void OnDestroy()
+	{
+		PBInfo.onOrientationChanged -= orientationChanged;
+	}
+	
 	public static void UpdateTileColor()
 	{
 		instance.updateTileColor();

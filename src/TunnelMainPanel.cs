@@ -120,6 +120,12 @@ public class TunnelMainPanel : MonoBehaviour
 		MusicManager.PlayMusic(0,0.25f);
 	}
 	
+	void OnDestroy()
+	{
+		GameTunnel.handleGameOver -= handleGameOver;
+		GameTunnel.handleBonusTime -= handleBonusTime;
+	}
+	
 	public void	updateBestScorePanel()
 	{
 		long val = -1;

@@ -59,6 +59,14 @@ public class ComponentTests
 			Assert.Equal(0.5f, view.x + view.width / 2, 4);
 			Assert.Equal(main.height / 2, view.y + view.height / 2, 4);
 
+			// a reloaded scene's second GameGlobal, unloaded again
+			GameObject second = new GameObject("SecondGlobal");
+			second.AddComponent<GameGlobal>();
+			game.host.Run(0.1f);
+			Object.Destroy(second);
+			game.host.Run(0.1f);
+			Assert.Contains(PBInfo.onOrientationChanged.GetInvocationList(), d => d.Method.DeclaringType == typeof(GameGlobal));
+
 			PlayerPrefs.SetInt(GameGlobal.kHAS_ADS, 1);
 			PlayerPrefs.Save();
 			game.Restart();
@@ -116,6 +124,17 @@ public class ComponentTests
 		game.host.Run(0.1f);
 		Assert.Equal(1, result);
 		Assert.Empty(GUI.drawn);
+
+		// a handler that chains a second dialog
+		GUIAlertDialog.ShowAlertDialog("First", "Text", "OK", "", r => GUIAlertDialog.ShowAlertDialog("Second", "Text", "No", "Yes", s => result = s));
+		game.host.Run(0.1f);
+		game.host.Click("OK");
+		game.host.Run(0.3f);
+		Assert.EndsWith("dialog: Second Text [No] [Yes]\n", game.host.Show());
+		Assert.NotEqual(string.Empty, game.host.Click("FastestRunButton"));
+		game.host.Click("No");
+		game.host.Run(0.3f);
+		Assert.Equal(0, result);
 		game.Click("FastestRunButton");
 
 		GUIAlertDialog.ShowAlertDialog("Note", "Text", string.Empty, "OK", r => result = r);

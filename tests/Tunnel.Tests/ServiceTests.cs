@@ -42,6 +42,22 @@ public class ServiceTests
 		Assert.Equal(Band, band.height, 5);
 		AssertCamerasLeave(Band);
 		Assert.Empty(Engine.Exceptions);
+
+		// ads switched off between frames, then the screen turns
+		GameGlobal.hasAds = false;
+		game.host.Run(0.1f);
+		try
+		{
+			game.host.SetScreen(1920, 1080);
+			game.host.Run(0.25f);
+		}
+		finally
+		{
+			game.host.SetScreen(1080, 1920);
+		}
+		Assert.Null(ads.GetComponent<Camera>());
+		AssertCamerasLeave(0f);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]
