@@ -125,7 +125,7 @@ public class BendyGameTunnel : MonoBehaviour
 					tiles.Insert(0, lastTile);	
 
 				}
-				int blackTileIdx = UnityEngine.Random.Range(0, 8);
+				int blackTileIdx = UnityEngine.Random.Range(0, TilesPerWall*TileWalls);
 				tiles[blackTileIdx].setTileType(GameTileType.BlackTile);
 
 				advanceTile = false;

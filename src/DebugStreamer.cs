@@ -66,9 +66,8 @@ public class DebugStreamer : MonoBehaviour {
 				messageHistory.Insert (0, messages [i]);
 			}
 			messageHistoryLength = messageHistory.Count;
-			// Cycles 0 to 3 to match the four pattern entries, and it advances even when
-			// showLineMovement is off.
-			patternIndex = (patternIndex + 1) % 4;
+			// Cycles through the pattern entries, and it advances even when showLineMovement is off.
+			patternIndex = (patternIndex + 1) % pattern.Length;
 			// Drops the oldest entries from the end. With numberOfLines 5 and six entries, one is
 			// removed. Zero or less empties the history.
 			while (messageHistoryLength > numberOfLines) {

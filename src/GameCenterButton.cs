@@ -51,7 +51,7 @@ public class GameCenterButton : MonoBehaviour {
 		}
 		
 		if (sprite != null) {
-			sprite.spriteName = "gamecircle_icon";
+			sprite.spriteName = GameGlobal.gameCircleIconName;
 		}
 	}
 	

@@ -131,7 +131,7 @@ public class GameGlobal : MonoBehaviour
 					}
 				}
 				
-				PBLeaderboardIDs[i] = instance.PBLeaderboardPrefix + "." + lbName + ".PBGlobal";
+				PBLeaderboardIDs[i] = instance.PBLeaderboardPrefix + "." + lbName + GameCenterManager.GlobalKey;
 			}
 			
 			string[] ascLbs = instance.ascLeaderboardIDs.Split(',');
@@ -269,7 +269,7 @@ public class GameGlobal : MonoBehaviour
 		
 		if (UICamera.IsPressed(audioToggleButton.gameObject))
 		{
-			AudioManager.PlaySFX(0, 0.25f, 0f);
+			AudioManager.PlaySFX(TunnelMainPanel.FX_DING, 0.25f, 0f);
 		}
 		
 		PlayerPrefs.Save();

@@ -112,7 +112,7 @@ public class GameTile : MonoBehaviour
 			if (gameTunnel.quickTapMode)
 			{
 				setTileType(GameTileType.TappedTile);
-				AudioManager.PlaySFX(0, 0.5f, 0f);
+				AudioManager.PlaySFX(TunnelMainPanel.FX_DING, 0.5f, 0f);
 			}
 			else
 			{

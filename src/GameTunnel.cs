@@ -469,7 +469,7 @@ public class GameTunnel : MonoBehaviour
 					steppedTiles++;
 					
 					updateLifeCount();
-					AudioManager.PlaySFX(5, 0.5f, 0.0f);
+					AudioManager.PlaySFX(TunnelMainPanel.FX_BONUSTIMEADDED, 0.5f, 0.0f);
 					
 					if (handleBonusTime != null)
 					{
@@ -486,7 +486,7 @@ public class GameTunnel : MonoBehaviour
 					bonusTimeAdd += GameTunnel.BonusTimeAdd - 1.0f;
 					gameTime += 1.0f;
 					
-					AudioManager.PlaySFX(5, 0.5f, 0.0f);
+					AudioManager.PlaySFX(TunnelMainPanel.FX_BONUSTIMEADDED, 0.5f, 0.0f);
 					
 					if (handleBonusTime != null)
 					{
@@ -496,7 +496,7 @@ public class GameTunnel : MonoBehaviour
 				
 				if (!demoMode && !quickTapMode)
 				{
-					AudioManager.PlaySFX(0, 0.25f, 0.0f);
+					AudioManager.PlaySFX(TunnelMainPanel.FX_DING, 0.25f, 0.0f);
 				}
 				
 				// Ending at step 35 leaves one row of the 15 in the list, because rows stop being
@@ -554,7 +554,7 @@ public class GameTunnel : MonoBehaviour
 					{
 						steppedTiles--;
 						updateLifeCount(true);
-						AudioManager.PlaySFX(3, 0.5f, 0.0f);
+						AudioManager.PlaySFX(TunnelMainPanel.FX_TIMETICK, 0.5f, 0.0f);
 						
 						if (steppedTiles == 0)
 						{

@@ -102,7 +102,7 @@ public class TunnelMainPanel : MonoBehaviour
 		
 		tapDelay = 0f;
 		
-		if( !PlayerPrefs.HasKey("kST31") )
+		if( !PlayerPrefs.HasKey(kALREADYSENT) )
 		{
 			PlayerPrefs.SetInt(kALREADYSENT,1);
 			PlayerPrefs.Save();
