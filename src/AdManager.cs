@@ -111,7 +111,7 @@ public class AdManager : MonoBehaviour
 			// consistent with how Google calculates it.
 			if( Screen.dpi > 0 )
 			{
-				adHeight = (int)((0.9f + 50f * Screen.dpi/160f)); 
+				adHeight = (int)(0.9f + 50f * Screen.dpi/160f);
 			}
 			else
 			{
@@ -121,7 +121,7 @@ public class AdManager : MonoBehaviour
 		
 		
 		m_gameObject.AddComponent<Camera>();
-		camera.cullingMask = (int)(1<<m_gameObject.layer);
+		camera.cullingMask = 1<<m_gameObject.layer;
 		camera.backgroundColor = Color.black;
 		camera.clearFlags = CameraClearFlags.SolidColor;
 		camera.depth = -2;

@@ -34,7 +34,7 @@ public class AlertBoxDialog : MonoBehaviour
 		}
 		
 		var go = Instantiate( alertBoxGameObject ) as GameObject;
-		AlertBoxDialog ad = (AlertBoxDialog)go.GetComponent<AlertBoxDialog>();
+		AlertBoxDialog ad = go.GetComponent<AlertBoxDialog>();
 		
 		// add the new game object to the parent
 		ad.transform.parent = anchor.transform;

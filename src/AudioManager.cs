@@ -25,7 +25,7 @@ public class AudioManager : MonoBehaviour {
 		m_instance = this;
 	}
 	
-	System.Collections.IEnumerator playDelayedSound(AudioClip clip, float volume, float delay)
+	IEnumerator playDelayedSound(AudioClip clip, float volume, float delay)
 	{
 		if(delay > 0){
 			yield return new WaitForSeconds(delay);

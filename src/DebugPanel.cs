@@ -6,7 +6,7 @@ public class DebugPanel : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		NGUITools.SetActive (transform.gameObject, false);
+		NGUITools.SetActive (gameObject, false);
 	}
 	
 	// Update is called once per frame

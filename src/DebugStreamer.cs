@@ -61,7 +61,6 @@ public class DebugStreamer : MonoBehaviour {
 				// The spinner character changes on each message, so repeated identical lines can
 				// be told apart.
 				messageHistory.Insert (0, messages [i] + "\t" + pattern [patternIndex]);
-				messageHistoryLength = messageHistory.Count;
 			} else {
 				messageHistory.Insert (0, messages [i]);
 			}

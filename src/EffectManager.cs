@@ -34,7 +34,7 @@ public class EffectManager : MonoBehaviour {
 
 		// Awake left the source inactive, so the spawned copy starts inactive and must be switched
 		// on.
-		GameObject newEffect = NGUITools.AddChild(instance.transform.gameObject, instance.effectObjects[effectID]);
+		GameObject newEffect = NGUITools.AddChild(instance.gameObject, instance.effectObjects[effectID]);
 		newEffect.transform.localPosition = position;
 		newEffect.SetActive(true);
 	}

@@ -160,7 +160,7 @@ public class GUIAlertDialog : MonoBehaviour {
 		
 		// 15 px per 400 px of width, capped at 24. A width of 320 gives 12 for labels and 9 for
 		// buttons, and 800 gives 24.
-		labelStyle.fontSize = (int)Mathf.Min(15 * Screen.width / 400, 24);
+		labelStyle.fontSize = Mathf.Min(15 * Screen.width / 400, 24);
 		buttonStyle.fontSize = labelStyle.fontSize * 3 / 4;
 		
 		labelStyle.fontStyle = FontStyle.Bold;

@@ -146,17 +146,11 @@ public class GameGlobal : MonoBehaviour
 			
 			for (int i = 0; i < instance.leaderboardIDs.Length; i++)
 			{
-				string source = instance.leaderboardIDs[i];
-				source = replaceID(source);
-				
-				instance.leaderboardIDs[i] = source;
+				instance.leaderboardIDs[i] = replaceID(instance.leaderboardIDs[i]);
 			}
 			for (int i = 0; i < instance.achievementIDs.Length; i++)
 			{
-				string source = instance.achievementIDs[i];
-				source = replaceID(source);
-				
-				instance.achievementIDs[i] = source;
+				instance.achievementIDs[i] = replaceID(instance.achievementIDs[i]);
 			}
 			
 			if (PlayerPrefs.GetInt(kHAS_ADS, 0) == 1 || !PBProjectProperties.HasAds)
@@ -442,8 +436,7 @@ public class GameGlobal : MonoBehaviour
 	
 	public static string GetTodaysDate()
 	{
-		string date = DateTime.Now.ToString("yyyy-MM-dd");
-		return date;
+		return DateTime.Now.ToString("yyyy-MM-dd");
 	}
 	
 	public static bool CheckForUpgrade()

@@ -75,9 +75,9 @@ public class GameTile : MonoBehaviour
 				
 				yield return null;
 				
-				if (stopColorBounce || !(isActive)) 
+				if (stopColorBounce || !isActive) 
 				{
-					if (!(isActive)) 
+					if (!isActive) 
 					{
 						break;
 					}

@@ -109,7 +109,7 @@ public abstract class PBAdPlugin : UnityEngine.MonoBehaviour
 			PBInfo.Log( "*****\nGot Height: " + actualHeight + "\n*****" );
 
 			if(adHeight > AdManager.adHeight){
-				AdManager.adHeight = (int)actualHeight;
+				AdManager.adHeight = actualHeight;
 				PBInfo.onOrientationChanged();
 			}
 		}

@@ -70,7 +70,7 @@ public class TunnelMainPanel : MonoBehaviour
 		// Check if this is an iPad or other opposite aspect ratio device
 		if( Screen.dpi > 0 )
 		{
-			float aspect = (float)Screen.width / Screen.dpi;
+			float aspect = Screen.width / Screen.dpi;
 			if( aspect > 3.7f )
 			{
 				Debug.Log("Landscape enabled");
