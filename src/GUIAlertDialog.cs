@@ -19,7 +19,7 @@ public class GUIAlertDialog : MonoBehaviour {
 	private static GameObject alertObject;
 	private static GUIAlertDialog instance;
 	
-	private Texture2D backgroundBlack;
+	private Texture2D backgroundPanel;
 	private Texture2D backgroundHalfBlack;
 	private Texture2D backgroundWhite;
 	private Texture2D backgroundLightGray;
@@ -85,7 +85,7 @@ public class GUIAlertDialog : MonoBehaviour {
 	void Start () {
 		// Panel fill is 0.95 grey. The half-transparent black texture dims the whole screen behind
 		// the panel.
-		backgroundBlack = createTexture(new Color(.95f, .95f, .95f));
+		backgroundPanel = createTexture(new Color(.95f, .95f, .95f));
 		backgroundWhite = createTexture(new Color(1, 1, 1));
 		backgroundHalfBlack = createTexture(new Color(0, 0, 0, .5f));
 		backgroundLightGray = createTexture(new Color(.9f, .9f, .9f));
@@ -169,7 +169,7 @@ public class GUIAlertDialog : MonoBehaviour {
 		boxStyle.normal.background = backgroundHalfBlack;
 		GUI.Box(new Rect(0,0,Screen.width, Screen.height), GUIContent.none, boxStyle);
 		
-		boxStyle.normal.background = backgroundBlack;
+		boxStyle.normal.background = backgroundPanel;
 		GUI.Box(r, GUIContent.none, boxStyle);
 		
 		labelStyle.padding = new RectOffset(0, 0, 0, 0);

@@ -173,25 +173,25 @@ public class GameCenterManager : MonoBehaviour {
 	/// Boards with no local best are skipped. The index is used for both PBLeaderboardIDs and
 	/// LeaderboardIDs.
 	/// </summary>
-	private static void GetAllLeaderBoardRankingsStartingWith (int leaderboardID) {
+	private static void GetAllLeaderBoardRankingsStartingWith (int leaderboardIndex) {
 		
-		string key = leaderboardID.ToString();
+		string key = leaderboardIndex.ToString();
 		// AscLeaderboardIDs holds indexes as strings, e.g. "2".
-		string url = PBInfo.LeaderboardFetchRankURL(GameGlobal.PBLeaderboardIDs[leaderboardID], GameGlobal.AscLeaderboardIDs.Contains(key));
-		if (LeaderboardRanks.ContainsKey(GameGlobal.PBLeaderboardIDs[leaderboardID] + GameCenterManager.LocalScore)) {
+		string url = PBInfo.LeaderboardFetchRankURL(GameGlobal.PBLeaderboardIDs[leaderboardIndex], GameGlobal.AscLeaderboardIDs.Contains(key));
+		if (LeaderboardRanks.ContainsKey(GameGlobal.PBLeaderboardIDs[leaderboardIndex] + GameCenterManager.LocalScore)) {
 			PBInfo.GetStringFromURL(url,
 				delegate(string result) {
-					parseGlobalResult (result, leaderboardID);
+					parseGlobalResult (result, leaderboardIndex);
 				
-					leaderboardID++;
-					if (leaderboardID < GameGlobal.LeaderboardIDs.Length) {
-						GetAllLeaderBoardRankingsStartingWith(leaderboardID);
+					leaderboardIndex++;
+					if (leaderboardIndex < GameGlobal.LeaderboardIDs.Length) {
+						GetAllLeaderBoardRankingsStartingWith(leaderboardIndex);
 					}
 				}, string.Empty);
 		}  else {	
-			leaderboardID++;
-			if (leaderboardID < GameGlobal.LeaderboardIDs.Length) {
-				GetAllLeaderBoardRankingsStartingWith(leaderboardID);
+			leaderboardIndex++;
+			if (leaderboardIndex < GameGlobal.LeaderboardIDs.Length) {
+				GetAllLeaderBoardRankingsStartingWith(leaderboardIndex);
 			}
 		}
 	}
@@ -201,7 +201,7 @@ public class GameCenterManager : MonoBehaviour {
 	/// Fewer than three fields, rank 0, or unparsable numbers are ignored. total is only checked
 	/// for parsing.
 	/// </summary>
-	private static void parseGlobalResult (string result, int leaderboardID) {
+	private static void parseGlobalResult (string result, int leaderboardIndex) {
 		string[] split = result.Split (','); // Returns [rank], [highscore], [total players]
 		
 		// If the player hasn't played, it's rank will return 0.
@@ -223,7 +223,7 @@ public class GameCenterManager : MonoBehaviour {
 				return;
 			}
 			
-			instance.gotRanking(GameGlobal.PBLeaderboardIDs[leaderboardID], (int)rank, highscore);
+			instance.gotRanking(GameGlobal.PBLeaderboardIDs[leaderboardIndex], (int)rank, highscore);
 		}
 	}
 	

@@ -341,8 +341,8 @@ public class TunnelMainPanel : MonoBehaviour
 			timeBonusEarnedLabel.text = "Time Bonus Earned!";
 		}
 		timeBonusEarnedLabel.transform.localScale = new Vector3(5f,5f,1f);
-		TweenScale t2 = TweenScale.Begin(timeBonusEarnedLabel.gameObject,0.5f,0.01f*Vector3.one); 
-		t2.AddOnFinished( hideObject );
+		TweenScale scaleTween = TweenScale.Begin(timeBonusEarnedLabel.gameObject,0.5f,0.01f*Vector3.one); 
+		scaleTween.AddOnFinished( hideObject );
 		timeBonusEarnedLabel.gameObject.SetActive(true);
 	}
 	
